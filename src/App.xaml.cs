@@ -1,0 +1,33 @@
+/*
+ * Holds process-wide session state in static fields: LoginWindow fills them after a successful
+ * login and later screens read them. App adds no code beyond its markup, which opens LoginWindow
+ * at startup.
+ */
+using System.Collections.Concurrent;
+using System.Windows;
+using System.Net.WebSockets;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using static WarBet.MainWindow;
+
+
+namespace WarBet
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+
+    public static class GlobalVariables
+    {
+        public const string ServerUrl = "ws://203.0.113.10:9111";
+        public static string userid = "";
+        public static string usertoken = "";
+        public static string usesite1 = "";
+        public static string usesite2 = "";
+        public static string roominfo = "";
+        public static string istester = "";
+    }
+}
