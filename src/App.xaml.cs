@@ -22,7 +22,10 @@ namespace WarBet
 
     public static class GlobalVariables
     {
-        public const string ServerUrl = "ws://203.0.113.10:9111";
+        public static readonly string ServerUrl =
+            System.Environment.GetEnvironmentVariable("SERVER_URL") ?? "ws://203.0.113.10:9111";
+        public static readonly string LoginUrl =
+            System.Environment.GetEnvironmentVariable("LOGIN_URL") ?? "https://login.example/evo/member.php";
         public static string userid = "";
         public static string usertoken = "";
         public static string usesite1 = "";

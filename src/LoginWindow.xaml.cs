@@ -75,7 +75,7 @@ namespace WarBet
 
                 using (var content = new StringContent(body, Encoding.ASCII, "application/json"))
                 using (var resp = await _http.PostAsync(
-                    "https://login.example/evo/member.php", content))
+                    GlobalVariables.LoginUrl, content))
                 {
                     string text = await resp.Content.ReadAsStringAsync();
                     // Parse throws on a reply that isn't JSON, and the catch below shows that

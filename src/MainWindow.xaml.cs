@@ -4,7 +4,14 @@
  * field: WL, PickText, DanText, BadgeColor and CountdownText. Bindings to those texts therefore
  * refresh without setters of their own. Computed values are rebuilt from the backing fields on
  * every get, and nothing here validates ranges.
+ *
+ * MainWindow shows one card for each table of GlobalVariables.roominfo and keeps them live from
+ * the table server: every message is one table's fields, populated into the RoomViewModel with
+ * the same id on the UI thread.
  */
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Net.WebSockets;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,6 +27,41 @@ using Newtonsoft.Json;
 
 namespace WarBet
 {
+    public partial class MainWindow : Window
+    {
+        private readonly ObservableCollection<RoomViewModel> _rooms =
+            JsonConvert.DeserializeObject<ObservableCollection<RoomViewModel>>(GlobalVariables.roominfo);
+        private readonly WebSocketSharp.WebSocket _ws = new WebSocketSharp.WebSocket(GlobalVariables.ServerUrl);
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            roomList.ItemsSource = _rooms;
+
+            _ws.OnOpen += (s, e) => _ws.Send(new JObject
+            {
+                ["act"] = "join",
+                ["id"] = GlobalVariables.userid,
+                ["token"] = GlobalVariables.usertoken
+            }.ToString(Formatting.None));
+            _ws.OnMessage += (s, e) => Dispatcher.BeginInvoke(new Action(() => OnTableMessage(e.Data)));
+            _ws.ConnectAsync();
+        }
+
+        private void OnTableMessage(string data)
+        {
+            string id = JObject.Parse(data)["id"]?.ToString();
+            RoomViewModel room = _rooms.FirstOrDefault(r => r.Id == id);
+            if (room != null) JsonConvert.PopulateObject(data, room);
+        }
+
+        private void Window_Closed(object s, EventArgs e)
+        {
+            _ws.Close();
+            Application.Current.Shutdown();
+        }
+    }
+
     public class RoomViewModel : INotifyPropertyChanged
     {
         // ── 테이블 정보
