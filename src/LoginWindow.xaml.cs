@@ -52,11 +52,13 @@ namespace WarBet
 
         private async Task DoLoginAsync()
         {
+            if (!btnLogin.IsEnabled) return;
             lblStatus.Text = "";
             if (string.IsNullOrWhiteSpace(txtId.Text)) { lblStatus.Text = "아이디를 입력하세요."; return; }
             if (string.IsNullOrWhiteSpace(txtPw.Password)) { lblStatus.Text = "비밀번호를 입력하세요."; return; }
 
-            // Disabling the button blocks further clicks until the finally block re-enables it.
+            // Disabling the button blocks further clicks and Enter presses until the finally block
+            // re-enables it.
             btnLogin.IsEnabled = false;
             btnLogin.Content = "연결 중...";
 
@@ -73,7 +75,7 @@ namespace WarBet
                     ["ip"] = ip
                 }.ToString(Newtonsoft.Json.Formatting.None);
 
-                using (var content = new StringContent(body, Encoding.ASCII, "application/json"))
+                using (var content = new StringContent(body, Encoding.UTF8, "application/json"))
                 using (var resp = await _http.PostAsync(
                     GlobalVariables.LoginUrl, content))
                 {
