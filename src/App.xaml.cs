@@ -3,12 +3,7 @@
  * login and later screens read them. App adds no code beyond its markup, which opens LoginWindow
  * at startup.
  */
-using System.Collections.Concurrent;
 using System.Windows;
-using System.Net.WebSockets;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using static WarBet.MainWindow;
 
 
 namespace WarBet

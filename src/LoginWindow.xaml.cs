@@ -10,9 +10,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using Newtonsoft.Json.Linq;
-using System.Net;
 using System.Net.Sockets;
 
 namespace WarBet

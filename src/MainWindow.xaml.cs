@@ -12,17 +12,13 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Net.WebSockets;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Threading;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
 using Newtonsoft.Json.Linq;
 using WebSocketSharp;
-using Microsoft.Win32;
 using Newtonsoft.Json;
 
 namespace WarBet
@@ -31,7 +27,7 @@ namespace WarBet
     {
         private readonly ObservableCollection<RoomViewModel> _rooms =
             JsonConvert.DeserializeObject<ObservableCollection<RoomViewModel>>(GlobalVariables.roominfo);
-        private readonly WebSocketSharp.WebSocket _ws = new WebSocketSharp.WebSocket(GlobalVariables.ServerUrl);
+        private readonly WebSocket _ws = new WebSocket(GlobalVariables.ServerUrl);
 
         public MainWindow()
         {
