@@ -64,7 +64,7 @@ namespace WarBet
         public string Id { get; set; }
         private string _name; public string Name { get { return _name; } set { _name = value; OnProp(); } }
 
-        private int _gc; public int GameCount { get { return _gc; } set { _gc = value; OnProp(); } }
+        private int _gamecount; public int GameCount { get { return _gamecount; } set { _gamecount = value; OnProp(); } }
 
         private int _win; public int WinCount { get { return _win; } set { _win = value; OnProp(); OnProp("WL"); } }
 
